@@ -9,6 +9,7 @@ namespace ZombieGame
         {
             using (Game1 game = new Game1())
             {
+                game.Components.Add(new TouchScreen(game));
                 game.Run();
             }
         }
