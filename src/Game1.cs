@@ -327,8 +327,7 @@ namespace ZombieGame
  
         public void SaveScore()
         {
-            IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication();
- 
+            using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             // FileMode.Create replaces any earlier file, so it only ever holds the latest best
             // score.
             using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream("highscore.dat", FileMode.Create, appStorage))
