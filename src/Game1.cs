@@ -103,11 +103,9 @@ namespace ZombieGame
             switch (gameState)
             {
                 case GameState.Playing:
-                    GamePadState gpStatePlaying = GamePad.GetState(PlayerIndex.One);
-                    GamePadButtons gpButtonsPlaying = gpStatePlaying.Buttons;
                     // Back pauses a running round; a second Back while paused ends the round
                     // through GameOver, which also saves a new best score.
-                    if (gpButtonsPlaying.Back == ButtonState.Pressed)
+                    if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
                     {
                         if (pause)
                             GameOver();
@@ -132,9 +130,7 @@ namespace ZombieGame
                     }
                     break;
                 case GameState.Menu:
-                    GamePadState gpStateMenu = GamePad.GetState(PlayerIndex.One);
-                    GamePadButtons gpButtonsMenu = gpStateMenu.Buttons;
-                    if (gpButtonsMenu.Back == ButtonState.Pressed)
+                    if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
                     {
                         this.Exit();
                     }
