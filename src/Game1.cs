@@ -238,7 +238,7 @@ namespace ZombieGame
  
         protected override void Draw(GameTime gameTime)
         {
-            GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.CornflowerBlue);
+            GraphicsDevice.Clear(Color.CornflowerBlue);
             spriteBatch.Begin();
             switch (gameState)
             {

@@ -60,7 +60,7 @@ namespace ZombieGame
  
         public void Draw(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(Textures.Zombie, position, null, Microsoft.Xna.Framework.Color.White, rotation, origin, scale, SpriteEffects.None, 0);
+            spriteBatch.Draw(Textures.Zombie, position, null, Color.White, rotation, origin, scale, SpriteEffects.None, 0);
         }
     }
 }
