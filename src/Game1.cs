@@ -211,8 +211,8 @@ namespace ZombieGame
             // Update zombies, check collisions
             for (int i = 0; i < zombies.Count; i++)
             {
-                // A removed zombie still makes one pass of this loop that tests the off-screen
-                // bullet against it.
+                // After a kill, the zombie that moves into slot i is tested against the off-screen
+                // bullet, which misses it, and so only walks on.
                 if (zombies[i].Intersects(positionBullet))
                 {
                     zombies.RemoveAt(i);
